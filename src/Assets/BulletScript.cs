@@ -1,0 +1,26 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BulletScrpt : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        StartCoroutine(AttackTarget(10f));
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+    public IEnumerator AttackTarget(float Delay = 10f)
+    {
+        yield return new WaitForSeconds(Delay);
+
+        Destroy(gameObject);
+        yield return null;
+    }
+
+}
