@@ -255,7 +255,7 @@ public class GameTests
     {
         var boom = new GameObject("Boom").AddComponent<KillAfterTime>();
         boom.timeToLive = 1;
-        var bullet = new GameObject("Bullet").AddComponent<BulletScrpt>();
+        var bullet = new GameObject("Bullet").AddComponent<BulletScript>();
         Run(48);
         Assert.True(boom != null);
         Run(4);
