@@ -7,7 +7,7 @@ public class BulletScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StartCoroutine(AttackTarget(10f));
+        StartCoroutine(DestroyAfterDelay(10f));
     }
 
     // Update is called once per frame
@@ -15,7 +15,7 @@ public class BulletScript : MonoBehaviour
     {
 
     }
-    public IEnumerator AttackTarget(float Delay = 10f)
+    public IEnumerator DestroyAfterDelay(float Delay = 10f)
     {
         yield return new WaitForSeconds(Delay);
 
