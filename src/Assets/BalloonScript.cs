@@ -20,14 +20,14 @@ public class BalloonScript : MonoBehaviour
         PaintBrown();
         PaintGrey();
         Material randomColour = GetRandColour();
-        foreach (var varO in Colour1Objects)
+        foreach (var part in Colour1Objects)
         {
-            varO.GetComponent<MeshRenderer>().material = randomColour;
+            part.GetComponent<MeshRenderer>().material = randomColour;
         }
         randomColour = GetRandColour();
-        foreach (var varO in Colour2Objects)
+        foreach (var part in Colour2Objects)
         {
-            varO.GetComponent<MeshRenderer>().material = randomColour;
+            part.GetComponent<MeshRenderer>().material = randomColour;
         }
 
     }
@@ -36,24 +36,24 @@ public class BalloonScript : MonoBehaviour
     {
         if (Random.RandomRange(0, 10) < 5)
         {
-            foreach (var varO in BrownPartsA)
+            foreach (var part in BrownPartsA)
             {
-                varO.GetComponent<MeshRenderer>().material = BrownPool[0];
+                part.GetComponent<MeshRenderer>().material = BrownPool[0];
             }
-            foreach (var varO in BrownPartsB)
+            foreach (var part in BrownPartsB)
             {
-                varO.GetComponent<MeshRenderer>().material = BrownPool[1];
+                part.GetComponent<MeshRenderer>().material = BrownPool[1];
             }
         }
         else
         {
-            foreach (var varO in BrownPartsA)
+            foreach (var part in BrownPartsA)
             {
-                varO.GetComponent<MeshRenderer>().material = BrownPool[1];
+                part.GetComponent<MeshRenderer>().material = BrownPool[1];
             }
-            foreach (var varO in BrownPartsB)
+            foreach (var part in BrownPartsB)
             {
-                varO.GetComponent<MeshRenderer>().material = BrownPool[0];
+                part.GetComponent<MeshRenderer>().material = BrownPool[0];
             }
         }
     }
@@ -61,24 +61,24 @@ public class BalloonScript : MonoBehaviour
     {
         if (Random.RandomRange(0, 10) < 5)
         {
-            foreach (var varO in GreyPartsA)
+            foreach (var part in GreyPartsA)
             {
-                varO.GetComponent<MeshRenderer>().material = GreyPool[0];
+                part.GetComponent<MeshRenderer>().material = GreyPool[0];
             }
-            foreach (var varO in GreyPartsB)
+            foreach (var part in GreyPartsB)
             {
-                varO.GetComponent<MeshRenderer>().material = GreyPool[1];
+                part.GetComponent<MeshRenderer>().material = GreyPool[1];
             }
         }
         else
         {
-            foreach (var varO in GreyPartsA)
+            foreach (var part in GreyPartsA)
             {
-                varO.GetComponent<MeshRenderer>().material = GreyPool[1];
+                part.GetComponent<MeshRenderer>().material = GreyPool[1];
             }
-            foreach (var varO in GreyPartsB)
+            foreach (var part in GreyPartsB)
             {
-                varO.GetComponent<MeshRenderer>().material = GreyPool[0];
+                part.GetComponent<MeshRenderer>().material = GreyPool[0];
             }
         }
     }

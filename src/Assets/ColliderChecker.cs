@@ -40,21 +40,21 @@ public class ColliderChecker : MonoBehaviour
     private void FixedUpdate()
     {
         bool found = false;
-        string TempString = "";
+        string message = "";
         if (collidingObjects.Count > 0)
         {
             foreach (var item in collidingObjects)
             {
                 try
                 {
-                    TempString = "`n Colliding Gameobject is " + item.gameObject.name + "  and that tag is " + item.gameObject.tag;
+                    message = "`n Colliding Gameobject is " + item.gameObject.name + "  and that tag is " + item.gameObject.tag;
                     if (item.gameObject.tag == TargetTag)
                     {
                         CurrentlyColliding = true;
                         found = true;
-                        TempString += "  And that's a hit";
+                        message += "  And that's a hit";
                     }
-                    Debug.Log(TempString);
+                    Debug.Log(message);
                 }
                 catch (MissingReferenceException)
                 {
