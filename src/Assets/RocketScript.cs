@@ -133,19 +133,19 @@ public class RocketScript : MonoBehaviour
         for (int i = 0; i < times; i++)
         {
     
-            int rand = Random.RandomRange(0, Spawners.Length);
-            int randI = Random.RandomRange(0, EnemyPrefabs.Length);
-            Vector3 TempV = Spawners[rand].transform.position;
-            TempV.x += Random.RandomRange(-EnemyHorizontalVariance, EnemyHorizontalVariance);
-            TempV.y += Random.RandomRange(-EnemyHeightVariance / 2, EnemyHeightVariance * 2);
-            var clone = Instantiate(EnemyPrefabs[randI], TempV, Floor.transform.rotation);
+            int spawnerIndex = Random.RandomRange(0, Spawners.Length);
+            int prefabIndex = Random.RandomRange(0, EnemyPrefabs.Length);
+            Vector3 spawnPosition = Spawners[spawnerIndex].transform.position;
+            spawnPosition.x += Random.RandomRange(-EnemyHorizontalVariance, EnemyHorizontalVariance);
+            spawnPosition.y += Random.RandomRange(-EnemyHeightVariance / 2, EnemyHeightVariance * 2);
+            var clone = Instantiate(EnemyPrefabs[prefabIndex], spawnPosition, Floor.transform.rotation);
         }
     }
 
     void changeBackground()
     {
-        float tempFloat = gameObject.transform.position.y / 100;
-        Camera.main.backgroundColor = new Color((20 - tempFloat) / 50, (15 - tempFloat) / 50, (75 - tempFloat) / 50, 20);
+        float scaledHeight = gameObject.transform.position.y / 100;
+        Camera.main.backgroundColor = new Color((20 - scaledHeight) / 50, (15 - scaledHeight) / 50, (75 - scaledHeight) / 50, 20);
     }
 
     void SpawnCoinCheck()
@@ -161,10 +161,10 @@ public class RocketScript : MonoBehaviour
 
     void SpawnCoin()
     {
-        int rand = Random.RandomRange(0, Spawners.Length);
-        Vector3 TempV = Spawners[rand].transform.position;
-        TempV.x += Random.RandomRange(-50, 50);
-        GameObject Coin = Instantiate(CoinPrefab, TempV, Floor.transform.rotation);
+        int spawnerIndex = Random.RandomRange(0, Spawners.Length);
+        Vector3 spawnPosition = Spawners[spawnerIndex].transform.position;
+        spawnPosition.x += Random.RandomRange(-50, 50);
+        GameObject Coin = Instantiate(CoinPrefab, spawnPosition, Floor.transform.rotation);
         Coin.GetComponent<Rigidbody>().AddTorque(Vector3.up * 0.001f);
     }
     
@@ -217,9 +217,9 @@ public class RocketScript : MonoBehaviour
         }
         else
         {
-            GameObject tempgoh = GameObject.FindGameObjectWithTag("GameController");
-            tempgoh.GetComponent<GameControllerScript>().ReadDataFromPlayer();
-            tempgoh.GetComponent<GameControllerScript>().WritetoFile();
+            GameObject gameController = GameObject.FindGameObjectWithTag("GameController");
+            gameController.GetComponent<GameControllerScript>().ReadDataFromPlayer();
+            gameController.GetComponent<GameControllerScript>().WritetoFile();
             Instantiate(explosion, transform.position, Quaternion.identity);
 
             Debug.Log("Rocket hit obstacle!");
