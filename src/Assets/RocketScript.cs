@@ -138,7 +138,7 @@ public class RocketScript : MonoBehaviour
             Vector3 spawnPosition = Spawners[spawnerIndex].transform.position;
             spawnPosition.x += Random.RandomRange(-EnemyHorizontalVariance, EnemyHorizontalVariance);
             spawnPosition.y += Random.RandomRange(-EnemyHeightVariance / 2, EnemyHeightVariance * 2);
-            var clone = Instantiate(EnemyPrefabs[prefabIndex], spawnPosition, Floor.transform.rotation);
+            Instantiate(EnemyPrefabs[prefabIndex], spawnPosition, Floor.transform.rotation);
         }
     }
 
@@ -172,8 +172,6 @@ public class RocketScript : MonoBehaviour
 
     public void moveFoward()
     {
-
-        Vector3 facingDirection = transform.up;
 
         // Calculate the force vector based on the facing direction and speed
         Vector3 force = transform.up * speed;
